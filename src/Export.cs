@@ -605,62 +605,6 @@ namespace SylaTec
                 catch
                 {
                 }
-                try
-                {
-                    foreach (var attachment in Aspose.Email.Mapi.MapiMessage.FromMailMessage(mailmessage, MapiConversionOptions.UnicodeFormat).Attachments)
-                    {
-                        
-                        String fname1 = String.Empty;
-                        if (attachment.LongFileName != null)
-                            fname1 = attachment.LongFileName;
-                        else if (attachment.DisplayName != null)
-                            fname1 = attachment.DisplayName;
-                        else if (attachment.FileName != null)
-                            fname1 = attachment.FileName;
-
-                        if (fname1.Length > 0)
-                        {
-                            Attachlist = Attachlist + fname1;
-                            Attachlist = Attachlist + "; ";
-                        }
-
-                        fname1.Trim();
-                        fname1 = fname1.Replace(':', '_');
-                        fname1 = fname1.Replace('*', '_');
-                        fname1 = fname1.Replace('?', '_');
-                        fname1 = fname1.Replace('>', '_');
-                        fname1 = fname1.Replace('<', '_');
-                        fname1 = fname1.Replace('|', '_');
-                        fname1 = fname1.Replace('"', '_');
-                        fname1 = fname1.Replace('\\', '_');
-                        fname1 = fname1.Replace('/', '_');
-                        fname1 = fname1.Replace('\t', '_');
-                        fname1 = fname1.Replace('\n', '_');
-
-                        if (!Directory.Exists(attachPath))
-                            Directory.CreateDirectory(attachPath);
-		
-                            var attpath = Path.Combine(attachPath,fname1);
-                            string fileextension= new FileInfo(attpath).Extension;
-                            string tempfileName = fname1;
-                            if (fileextension.Length > 0)
-                                tempfileName = fname1.Substring(0, fname1.Length - fileextension.Length);
-                            else
-                                fileextension = "";
-                            var i = 0;
-                            while (File.Exists(attpath))
-                            {
-                            attpath = attachPath + "/" + tempfileName + "_" + i + fileextension;
-                            i++;
-                            }
-                            attachment.Save(attpath);
-
-                    }
-
-                }
-                catch
-                {
-                }
                         
                 
                 if (variables.exportType == "PDF")
