@@ -31,7 +31,7 @@ namespace Aspose.Email
             if (path.EndsWith(".emlx"))
             {
                 start = Array.IndexOf(data, (byte)'\n') + 1;
-                length = Math.Min(int.Parse(Encoding.ASCII.GetString(data, 0, start).Trim()), data.Length - start);
+                length = int.Parse(Encoding.ASCII.GetString(data, 0, start).Trim());
             }
             return new MailMessage { message = MimeMessage.Load(new MemoryStream(data, start, length)) };
         }
