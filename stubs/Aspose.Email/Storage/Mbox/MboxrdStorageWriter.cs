@@ -2,7 +2,6 @@
 using System;
 using System.Globalization;
 using System.IO;
-using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using MimeKit;
@@ -24,7 +23,7 @@ namespace Aspose.Email.Storage.Mbox
         // quoted with one more ">", then a blank line.
         public void WriteMessage(MailMessage message)
         {
-            string sender = message.message.From.Mailboxes.Select(m => m.Address).FirstOrDefault() ?? "MAILER-DAEMON";
+            string sender = Aspose.Email.Mapi.MapiMessage.FromMailMessage(message).SenderEmailAddress ?? "MAILER-DAEMON";
             DateTime date = message.message.Date.UtcDateTime;
             string from = "From " + sender + " " + date.ToString("ddd MMM ", CultureInfo.InvariantCulture)
                 + date.Day.ToString().PadLeft(2) + date.ToString(" HH:mm:ss yyyy", CultureInfo.InvariantCulture) + "\n";
