@@ -139,8 +139,9 @@ namespace SylaTec
                                     variables.exportStatlist.Insert(variables.fileCount, variables.exportStatus);
                                 }
 
-                            catch
+                            catch (Exception e)
                                 {
+                                Log.WriteLog("Conversion Status : Failed : " + message + " : " + e.Message);
                                 }
                             }
                         Log.WriteLog("Total Messages Count : " + n.EmailList.Count);
@@ -205,8 +206,9 @@ namespace SylaTec
                                     Log.WriteLog("-------------------------------------------------------------------------------------");
                                 }
 
-                        catch
+                        catch (Exception e)
                             {
+                                Log.WriteLog("Conversion Status : Failed : " + e.Message);
                                 continue;
                             }
                     }
@@ -234,9 +236,9 @@ namespace SylaTec
        //-----------------------------------------------------------------
         public static void savetoMBOX()
         {
+            MboxrdStorageWriter writer = null;
             try
             {
-                MboxrdStorageWriter writer = null;
                 
                 foreach (Node n in variables.selectedFiles)
                 {
@@ -331,6 +333,10 @@ namespace SylaTec
                                 exportPath = Path.Combine(destPath.Replace(Path.GetFileName(destPath), ""), Path.GetFileNameWithoutExtension(destPath));
                             }
 
+                            if (writer != null)
+                            {
+                                writer.Dispose();
+                            }
                             if (File.Exists(exportPath) == false)
                             {
                                 writer = new MboxrdStorageWriter(new FileStream(exportPath, FileMode.Create, FileAccess.Write), false);
@@ -401,6 +407,10 @@ namespace SylaTec
                             variables.mboxfilesList.Insert(variables.fileCount, n.FullPath);
                             variables.fileCountdisp = variables.fileCountdisp + 1;
 
+                            if (writer != null)
+                            {
+                                writer.Dispose();
+                            }
                             if (variables.exportType == "MBOX")
                             {
                                 string exportPath = variables.destination + Path.DirectorySeparatorChar + "MineNix"+variables.ext;
@@ -497,8 +507,13 @@ namespace SylaTec
                 variables.exportStatus = "";
             }
 
-            catch
+            catch (Exception ex)
             {
+                Console.WriteLine(ex);
+                if (writer != null)
+                {
+                    writer.Dispose();
+                }
             }
         }
 
@@ -514,6 +529,7 @@ namespace SylaTec
                 }
                 catch
                 {
+                    throw;
                 }
             }
             
@@ -567,7 +583,7 @@ namespace SylaTec
                             Attachlist = Attachlist + "; ";
                         }
 
-                        fname.Trim();
+                        fname = fname.Trim();
                         fname = fname.Replace(':', '_');
                         fname = fname.Replace('*', '_');
                         fname = fname.Replace('?', '_');
@@ -853,7 +869,7 @@ namespace SylaTec
                             attchtList = attchtList + "; ";
                         }
 
-                        fname.Trim();
+                        fname = fname.Trim();
                         fname = fname.Replace(':', '_');
                         fname = fname.Replace('*', '_');
                         fname = fname.Replace('?', '_');
@@ -967,6 +983,7 @@ namespace SylaTec
                             Log.WriteLog("\n");
                             Log.WriteLog("Folder : " + n.FullPath);
 
+                            parentfolder = writer.RootFolder;
                             foreach (var subdir in n.Tag.Split(Path.DirectorySeparatorChar))
                             {
                                 if (subdir != variables.appleversion)
@@ -983,10 +1000,10 @@ namespace SylaTec
                                     {
                                         text = subdir;
                                     }
-                                    folder = writer.RootFolder.GetSubFolder(text);
+                                    folder = parentfolder.GetSubFolder(text);
                                     if (folder == null)
                                     {
-                                        rootfolder = writer.RootFolder.AddSubFolder(text);
+                                        rootfolder = parentfolder.AddSubFolder(text);
                                     }
 
                                     else
@@ -1408,6 +1425,9 @@ namespace SylaTec
             foreach (char ch in invalid)
                 unique_name = unique_name.Replace(ch.ToString(), "_");
 
+            while (Encoding.UTF8.GetByteCount(unique_name + file_name) > 255)
+                unique_name = unique_name.Remove(unique_name.Length - 1);
+
 
             return folder_name + Path.DirectorySeparatorChar + unique_name + file_name;
         }
@@ -1434,7 +1454,7 @@ namespace SylaTec
                 if (diff <= 0)
                     full_str = msg_subject + "-" + date_str;
                 else
-                    full_str = msg_subject.Substring(0, subj_len - diff) + "-" + date_str;
+                    full_str = msg_subject.Substring(0, Math.Max(0, subj_len - diff)) + "-" + date_str;
 
             }
 
@@ -1448,7 +1468,7 @@ namespace SylaTec
                 if (diff <= 0)
                     full_str = msg_from + "-" + msg_subject + "-" + date_str;
                 else
-                    full_str = msg_from + "-" + msg_subject.Substring(0, subj_len - diff) + "-" + date_str;
+                    full_str = msg_from + "-" + msg_subject.Substring(0, Math.Max(0, subj_len - diff)) + "-" + date_str;
 
             }
 
@@ -1462,7 +1482,7 @@ namespace SylaTec
                 if (diff <= 0)
                     full_str = msg_from + "-" + msg_subject + "-" + date_str;
                 else
-                    full_str = msg_from + "-" + msg_subject.Substring(0, subj_len - diff) + "-" + date_str;
+                    full_str = msg_from + "-" + msg_subject.Substring(0, Math.Max(0, subj_len - diff)) + "-" + date_str;
 
             }
 
@@ -1476,7 +1496,7 @@ namespace SylaTec
                 if (diff <= 0)
                     full_str = date_str + "-" + msg_from + "-" + msg_subject;
                 else
-                    full_str = date_str + "-" + msg_from + "-" + msg_subject.Substring(0, subj_len - diff);
+                    full_str = date_str + "-" + msg_from + "-" + msg_subject.Substring(0, Math.Max(0, subj_len - diff));
 
             }
 
@@ -1484,20 +1504,20 @@ namespace SylaTec
             {
                 int diff = folder_name_len + pad_len + msg_from.Length + subj_len + count_len + 2 - max_len;
                 string date_str = "";
-                date_str = msg_date.ToString("yyyy-MM-dd hh:mm:ss");
+                date_str = msg_date.ToString("yyyy-MM-dd HH:mm:ss");
 
 
                 if (diff <= 0)
                     full_str = date_str + "-" + msg_from + "-" + msg_subject;
                 else
-                    full_str = date_str + "-" + msg_from + "-" + msg_subject.Substring(0, subj_len - diff);
+                    full_str = date_str + "-" + msg_from + "-" + msg_subject.Substring(0, Math.Max(0, subj_len - diff));
 
             }
             else if (variables.nameType == 5)
             {
                 int diff = folder_name_len + pad_len + msg_from.Length + subj_len + count_len + 2 - max_len;
                 string date_str = "";
-                date_str = msg_date.ToString("yyyy-MM-dd-hhmm");
+                date_str = msg_date.ToString("yyyy-MM-dd-HHmm");
 
 
                     full_str = date_str;
@@ -1508,7 +1528,7 @@ namespace SylaTec
             {
                 int diff = folder_name_len + pad_len + msg_from.Length + subj_len + count_len + 2 - max_len;
                 string date_str = "";
-                date_str = msg_date.ToString("yyyy-MM-dd-hhmm");
+                date_str = msg_date.ToString("yyyy-MM-dd-HHmm");
 
 
                     full_str = msg_from + "-" + date_str;
@@ -1526,7 +1546,7 @@ namespace SylaTec
                 if (diff <= 0)
                     full_str = date_str +"-" + msg_subject + "-" + msg_from;
                 else
-                    full_str = date_str + "-" + msg_subject.Substring(0, subj_len - diff) + "-" + msg_from;
+                    full_str = date_str + "-" + msg_subject.Substring(0, Math.Max(0, subj_len - diff)) + "-" + msg_from;
 
             }
 
@@ -1541,7 +1561,7 @@ namespace SylaTec
                 if (diff <= 0)
                     full_str = date_str + "-" + msg_from + "-" + msg_subject;
                 else
-                    full_str = date_str + "-" + msg_from + "-" + msg_subject.Substring(0, subj_len - diff) ;
+                    full_str = date_str + "-" + msg_from + "-" + msg_subject.Substring(0, Math.Max(0, subj_len - diff)) ;
 
             }
 
@@ -1636,7 +1656,7 @@ namespace SylaTec
                 //fetching the email subject
                 try
                 {
-                    csvRecord += objDqChar + mapiMessageObj.Subject + objDqChar + objCommaChaRecog;
+                    csvRecord += objDqChar + mapiMessageObj.Subject.Replace("\"", "\"\"") + objDqChar + objCommaChaRecog;
                 }
                 catch
                 {
@@ -1716,10 +1736,10 @@ namespace SylaTec
 
                         if (fname.Length > 0)
                         {
-                            strAttachments += fname;
+                            strAttachments += fname.Replace("\"", "\"\"");
                             strAttachments += "; ";
 
-                        fname.Trim();
+                        fname = fname.Trim();
                         fname = fname.Replace(':', '_');
                         fname = fname.Replace('*', '_');
                         fname = fname.Replace('?', '_');
@@ -1757,7 +1777,7 @@ namespace SylaTec
                 {
                     if (strAttachments.Length > 0)
                     {
-                        csvRecord += objDqChar + strFolderPath + objDqChar + objCommaChaRecog;
+                        csvRecord += objDqChar + strFolderPath.Replace("\"", "\"\"") + objDqChar + objCommaChaRecog;
                         return csvRecord;
                     }
                     else

@@ -52,6 +52,7 @@ namespace SylaTec.Tests
         public void CsvHasAHeaderThenARowAMessage()
         {
             string root = Tree.Make();
+            Tree.Emlx(root + "/V10/acc/INBOX.mbox/Work.mbox/Messages/4.emlx", "Say \"hi\", please", "Body", false);
 
             Tree.Run("CSV", root + "/V10", root + "/out");
 
@@ -61,6 +62,7 @@ namespace SylaTec.Tests
             Assert.Contains("\"Hello one\",", rows[1]);
             Assert.Contains("\"alice@example.com\",\"Bob\",\"Carol\",\"notes.txt; \"", rows[1]);
             Assert.Contains("\"Hello two\",", rows[2]);
+            Assert.Contains("\"Say \"\"hi\"\", please\",", File.ReadAllText(root + "/out/acc/INBOX/Work/MineNix.csv"));
         }
     }
 }

@@ -13,6 +13,7 @@ namespace SylaTec.Tests
         public void EmlExportWritesEachMailboxIntoItsFolder()
         {
             string root = Tree.Make();
+            Tree.Emlx(root + "/V10/acc/Long.mbox/Messages/5.emlx", string.Concat(Enumerable.Repeat("Отчёт за квартал ", 9)), "Body", false);
 
             Assert.Equal(0, Tree.Run("eml", root + "/V10", root + "/out"));
 
@@ -22,6 +23,7 @@ namespace SylaTec.Tests
             Assert.Equal("Work three", MimeMessage.Load(Directory.GetFiles(root + "/out/acc/INBOX/Work").Single()).Subject);
             Assert.False(Directory.Exists(root + "/out/V10"));
             Assert.False(Directory.Exists(root + "/out/acc/Drafts"));
+            Assert.Single(Directory.GetFiles(root + "/out/acc/Long"));
         }
 
         [Fact]

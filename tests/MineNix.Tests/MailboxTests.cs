@@ -42,6 +42,7 @@ namespace SylaTec.Tests
             Assert.Contains("\n>From here on & more\n", inbox);
             Assert.Equal(new[] { "Hello one", "Hello two" }, split(root + "/out/acc/INBOX/INBOX.mbox"));
             Assert.Equal(new[] { "Work three" }, split(root + "/out/acc/INBOX/Work/Work.mbox"));
+            new FileStream(root + "/out/acc/INBOX/INBOX.mbox", FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
         }
 
         [Fact]
@@ -62,12 +63,12 @@ namespace SylaTec.Tests
 
             Tree.Run("PST", root + "/V10", root + "/out");
 
-            Assert.Equal(new[] { "INBOX/", "INBOX/1.msg", "INBOX/2.msg", "Work/", "Work/1.msg", "acc/" }, entries(root + "/out/MineNixConvertedPST.pst"));
+            Assert.Equal(new[] { "acc/", "acc/INBOX/", "acc/INBOX/1.msg", "acc/INBOX/2.msg", "acc/INBOX/Work/", "acc/INBOX/Work/1.msg" }, entries(root + "/out/MineNixConvertedPST.pst"));
 
             Tree.Run("PST", root + "/V10", root + "/out");
 
             Assert.Equal(9, entries(root + "/out/MineNixConvertedPST.pst").Length);
-            Assert.Contains("INBOX/4.msg", entries(root + "/out/MineNixConvertedPST.pst"));
+            Assert.Contains("acc/INBOX/4.msg", entries(root + "/out/MineNixConvertedPST.pst"));
         }
 
         [Fact]
