@@ -247,6 +247,10 @@ namespace SylaTec
                         break;
                     }
 
+                    if (writer != null)
+                    {
+                        writer.Dispose();
+                    }
                     Aspose.Email.MailMessage mailmessage = null;
                     string destPath = null;
                     
@@ -333,10 +337,6 @@ namespace SylaTec
                                 exportPath = Path.Combine(destPath.Replace(Path.GetFileName(destPath), ""), Path.GetFileNameWithoutExtension(destPath));
                             }
 
-                            if (writer != null)
-                            {
-                                writer.Dispose();
-                            }
                             if (File.Exists(exportPath) == false)
                             {
                                 writer = new MboxrdStorageWriter(new FileStream(exportPath, FileMode.Create, FileAccess.Write), false);
@@ -407,10 +407,6 @@ namespace SylaTec
                             variables.mboxfilesList.Insert(variables.fileCount, n.FullPath);
                             variables.fileCountdisp = variables.fileCountdisp + 1;
 
-                            if (writer != null)
-                            {
-                                writer.Dispose();
-                            }
                             if (variables.exportType == "MBOX")
                             {
                                 string exportPath = variables.destination + Path.DirectorySeparatorChar + "MineNix"+variables.ext;
