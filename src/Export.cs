@@ -20,7 +20,6 @@ using iText.IO.Font;
 using iText.Layout.Properties;
 using Rectangle = iText.Kernel.Geom.Rectangle;
 using TextAlignment = iText.Layout.Properties.TextAlignment;
-using Aspose.Email.Storage.Pst;
 using iText.Layout.Element;
 using System.Linq;
 
