@@ -688,7 +688,7 @@ namespace SylaTec
                                 foreach(string file in files)
                                 {  
                                     var f = new FileInfo(file);
-                                    byte[] bytes = File.ReadAllBytes((string)file);
+                                    byte[] bytes = File.ReadAllBytes(file);
                                     iText.Kernel.Pdf.Filespec.PdfFileSpec fs = iText.Kernel.Pdf.Filespec.PdfFileSpec.CreateEmbeddedFileSpec(document, bytes, null, f.Name, null, null, null);
                                     document.AddFileAttachment(f.Name, fs);
                                     
@@ -904,9 +904,7 @@ namespace SylaTec
                 {
                 }
 
-                string strFilePath = null;
-
-                strFilePath = Path.Combine(destPath, "MineNix"+ variables.ext);
+                string strFilePath = Path.Combine(destPath, "MineNix"+ variables.ext);
                 
                 if (!File.Exists(strFilePath))
                 {
@@ -984,8 +982,6 @@ namespace SylaTec
                                 if (subdir != variables.appleversion)
                                 {
 
-                                    Aspose.Email.Storage.Pst.FolderInfo folder = new Aspose.Email.Storage.Pst.FolderInfo();
-
                                     string text = null;
                                     if (subdir.ToLower().Contains(".mbox"))
                                     {
@@ -995,7 +991,7 @@ namespace SylaTec
                                     {
                                         text = subdir;
                                     }
-                                    folder = parentfolder.GetSubFolder(text);
+                                    Aspose.Email.Storage.Pst.FolderInfo folder = parentfolder.GetSubFolder(text);
                                     if (folder == null)
                                     {
                                         rootfolder = parentfolder.AddSubFolder(text);
@@ -1091,9 +1087,7 @@ namespace SylaTec
                                     break;
                                 }
 
-                                Aspose.Email.Storage.Pst.FolderInfo folder = new Aspose.Email.Storage.Pst.FolderInfo();
-
-                                folder = writer.RootFolder.GetSubFolder("AppleMail Messages");
+                                Aspose.Email.Storage.Pst.FolderInfo folder = writer.RootFolder.GetSubFolder("AppleMail Messages");
 
                                 if (folder == null)
 
@@ -1162,10 +1156,7 @@ namespace SylaTec
         public static void savetoImap()
         {
 
-            String imapRoot = null;
-            
-
-               imapRoot = variables.rootname;
+            String imapRoot = variables.rootname;
 
                 Aspose.Email.Clients.Imap.ImapFolderInfo rootfolder = null;
 
@@ -1323,7 +1314,7 @@ namespace SylaTec
                             {
                                 if (variables.stopExport)
                                 {
-                                    variables.exportStatus = "Aborted"; ;
+                                    variables.exportStatus = "Aborted";
 
                                 break;
                             }
@@ -1443,8 +1434,7 @@ namespace SylaTec
             if (variables.nameType == 0)
             {
                 int diff = folder_name_len + pad_len + subj_len - max_len;
-                string date_str = "";
-                date_str = msg_date.ToString("dd-MM-yyyy");
+                string date_str = msg_date.ToString("dd-MM-yyyy");
 
                 if (diff <= 0)
                     full_str = msg_subject + "-" + date_str;
@@ -1456,8 +1446,7 @@ namespace SylaTec
             else if (variables.nameType == 1)
             {
                 int diff = folder_name_len + pad_len + subj_len + count_len + 1 - max_len;
-                string date_str = "";
-                date_str = msg_date.ToString("yyyy-MM-dd");
+                string date_str = msg_date.ToString("yyyy-MM-dd");
 
 
                 if (diff <= 0)
@@ -1470,8 +1459,7 @@ namespace SylaTec
             else if (variables.nameType == 2)
             {
                 int diff = folder_name_len + pad_len + msg_from.Length + subj_len + count_len + 2 - max_len;
-                string date_str = "";
-                date_str = msg_date.ToString("dd-MM-yyyy");
+                string date_str = msg_date.ToString("dd-MM-yyyy");
 
 
                 if (diff <= 0)
@@ -1484,8 +1472,7 @@ namespace SylaTec
             else if (variables.nameType == 3)
             {
                 int diff = folder_name_len + pad_len + msg_from.Length + subj_len + count_len + 2 - max_len;
-                string date_str = "";
-                date_str = msg_date.ToString("dd-MM-yyyy");
+                string date_str = msg_date.ToString("dd-MM-yyyy");
 
 
                 if (diff <= 0)
@@ -1498,8 +1485,7 @@ namespace SylaTec
             else if (variables.nameType == 4)
             {
                 int diff = folder_name_len + pad_len + msg_from.Length + subj_len + count_len + 2 - max_len;
-                string date_str = "";
-                date_str = msg_date.ToString("yyyy-MM-dd HH:mm:ss");
+                string date_str = msg_date.ToString("yyyy-MM-dd HH:mm:ss");
 
 
                 if (diff <= 0)
@@ -1510,9 +1496,7 @@ namespace SylaTec
             }
             else if (variables.nameType == 5)
             {
-                int diff = folder_name_len + pad_len + msg_from.Length + subj_len + count_len + 2 - max_len;
-                string date_str = "";
-                date_str = msg_date.ToString("yyyy-MM-dd-HHmm");
+                string date_str = msg_date.ToString("yyyy-MM-dd-HHmm");
 
 
                     full_str = date_str;
@@ -1521,9 +1505,7 @@ namespace SylaTec
 
             else if (variables.nameType == 6)
             {
-                int diff = folder_name_len + pad_len + msg_from.Length + subj_len + count_len + 2 - max_len;
-                string date_str = "";
-                date_str = msg_date.ToString("yyyy-MM-dd-HHmm");
+                string date_str = msg_date.ToString("yyyy-MM-dd-HHmm");
 
 
                     full_str = msg_from + "-" + date_str;
@@ -1534,8 +1516,7 @@ namespace SylaTec
             else if (variables.nameType == 7)
             {
                 int diff = folder_name_len + pad_len + msg_from.Length + subj_len + count_len + 2 - max_len;
-                string date_str = "";
-                date_str = msg_date.ToString("MM-dd-yyyy");
+                string date_str = msg_date.ToString("MM-dd-yyyy");
 
 
                 if (diff <= 0)
@@ -1549,8 +1530,7 @@ namespace SylaTec
             else if (variables.nameType == 8)
             {
                 int diff = folder_name_len + pad_len + msg_from.Length + subj_len + count_len + 2 - max_len;
-                string date_str = "";
-                date_str = msg_date.ToString("yyyy-MM-dd");
+                string date_str = msg_date.ToString("yyyy-MM-dd");
 
 
                 if (diff <= 0)
