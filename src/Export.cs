@@ -665,8 +665,8 @@ namespace SylaTec
                         catch 
                         {}
 
-                        var newfilePDF1 = newfilePDF.Remove(newfilePDF.Length - 4);
-                        newfilePDF1+= "1.pdf";
+                        var tempfilePDF = newfilePDF.Remove(newfilePDF.Length - 4);
+                        tempfilePDF+= "1.pdf";
 
                         if (File.Exists(filename))
 
@@ -675,7 +675,7 @@ namespace SylaTec
                         }
 
                         PdfReader pdfReader = new PdfReader(newfilePDF);
-                        PdfWriter pdfWriter = new PdfWriter(newfilePDF1, new WriterProperties().SetPdfVersion(PdfVersion.PDF_2_0));
+                        PdfWriter pdfWriter = new PdfWriter(tempfilePDF, new WriterProperties().SetPdfVersion(PdfVersion.PDF_2_0));
                         PdfDocument document = new PdfDocument(pdfReader,pdfWriter);
                         new iText.Layout.Document(document);
 
@@ -709,8 +709,8 @@ namespace SylaTec
 
                             document.Close();
                             File.Delete(newfilePDF);
-                            File.Move(newfilePDF1,newfilePDF);
-                            File.Delete(newfilePDF1);
+                            File.Move(tempfilePDF,newfilePDF);
+                            File.Delete(tempfilePDF);
                         
                             if (variables.productType == "1")
                             {
@@ -839,7 +839,7 @@ namespace SylaTec
 
             else if (variables.ext == ".csv")
             {
-               String attchtList = String.Empty;
+               String Attachlist = String.Empty;
 
                 String attachPath = Path.Combine(destPath, "Attachments");
 
@@ -860,8 +860,8 @@ namespace SylaTec
 
                         if (fname.Length > 0)
                         {
-                            attchtList = attchtList + fname;
-                            attchtList = attchtList + "; ";
+                            Attachlist = Attachlist + fname;
+                            Attachlist = Attachlist + "; ";
                         }
 
                         fname = fname.Trim();
@@ -908,8 +908,8 @@ namespace SylaTec
                 
                 if (!File.Exists(strFilePath))
                 {
-                    string hedString = "\"Date\",\"Subject\",\"Body\",\"From:\",\"To:\",\"CC:\",\"Attachments:\",\"Attachments Path:\"";
-                    File.WriteAllText(strFilePath, hedString, Encoding.UTF8);
+                    string headerString = "\"Date\",\"Subject\",\"Body\",\"From:\",\"To:\",\"CC:\",\"Attachments:\",\"Attachments Path:\"";
+                    File.WriteAllText(strFilePath, headerString, Encoding.UTF8);
                 }
 
                 {
@@ -1560,40 +1560,40 @@ namespace SylaTec
             strtempFile += "1.pdf";
 
             //Instantiating PdfReader and PdfDocument instance
-            var document1 = new PdfDocument(new PdfReader(strFile), new PdfWriter(strtempFile));
+            var document = new PdfDocument(new PdfReader(strFile), new PdfWriter(strtempFile));
 
             //Accessing pages of input PDF file
-            PdfCanvas canvas = new PdfCanvas(document1.GetFirstPage().NewContentStreamBefore(), new PdfResources(), document1);
+            PdfCanvas canvas = new PdfCanvas(document.GetFirstPage().NewContentStreamBefore(), new PdfResources(), document);
 
             //Instantiating PdfFont object
             PdfFont font = PdfFontFactory.CreateFont(FontProgramFactory.CreateFont(FontConstants.HELVETICA));
 
-                int total_page = document1.GetNumberOfPages();
+                int total_page = document.GetNumberOfPages();
 
                 for (int i = 1; i <= total_page; i++)
 
                 {
-                    PdfCanvas canvas1 = new PdfCanvas(
-                       document1.GetPage(i));
-                    canvas1.SetFillColor(iText.Kernel.Colors.ColorConstants.RED);
+                    PdfCanvas pageCanvas = new PdfCanvas(
+                       document.GetPage(i));
+                    pageCanvas.SetFillColor(iText.Kernel.Colors.ColorConstants.RED);
                     iText.Layout.Element.Paragraph watermark =
                        new iText.Layout.Element.Paragraph("MineNix Demo Version").SetFont(font)
                           .SetFontSize(35);
 
-                    canvas1.SaveState();
-                    PdfExtGState gs1 = new PdfExtGState();
-                    gs1.SetFillOpacity(0.5f);
-                    canvas1.SetExtGState(gs1);
-                    iText.Layout.Canvas c = new iText.Layout.Canvas(canvas1, document1, document1.GetDefaultPageSize());
+                    pageCanvas.SaveState();
+                    PdfExtGState gs = new PdfExtGState();
+                    gs.SetFillOpacity(0.5f);
+                    pageCanvas.SetExtGState(gs);
+                    iText.Layout.Canvas c = new iText.Layout.Canvas(pageCanvas, document, document.GetDefaultPageSize());
                     c.ShowTextAligned(watermark, 297, 450, 1,
                        iText.Layout.Properties.TextAlignment.CENTER,
                        iText.Layout.Properties.VerticalAlignment.TOP, 0);
-                    canvas1.RestoreState();
+                    pageCanvas.RestoreState();
 
                 }
 
                 //Closing the document
-                document1.Close();
+                document.Close();
 
                 //Delete input.pdf file
                 File.Delete(strFile);
@@ -1616,26 +1616,26 @@ namespace SylaTec
             try
             {
                 char objDqChar = '"';
-                char objCommaChaRecog = ',';
+                char objCommaChar = ',';
                 //fetching email delivery time
                 try
                 {
                     DateTime objDelDate = mapiMessageObj.DeliveryTime;
-                    csvRecord += objDqChar + objDelDate.ToString() + objDqChar + objCommaChaRecog;
+                    csvRecord += objDqChar + objDelDate.ToString() + objDqChar + objCommaChar;
                 }
                 catch
                 {
-                    csvRecord += objDqChar + objDqChar + objCommaChaRecog;
+                    csvRecord += objDqChar + objDqChar + objCommaChar;
                 }
 
                 //fetching the email subject
                 try
                 {
-                    csvRecord += objDqChar + mapiMessageObj.Subject.Replace("\"", "\"\"") + objDqChar + objCommaChaRecog;
+                    csvRecord += objDqChar + mapiMessageObj.Subject.Replace("\"", "\"\"") + objDqChar + objCommaChar;
                 }
                 catch
                 {
-                    csvRecord += objDqChar + objDqChar + objCommaChaRecog;
+                    csvRecord += objDqChar + objDqChar + objCommaChar;
                 }
 
                 //fetching the email body.
@@ -1647,11 +1647,11 @@ namespace SylaTec
                     {
                         strEmailBodyString = strEmailBodyString.Remove(32500);
                     }
-                    csvRecord += objDqChar + strEmailBodyString + objDqChar + objCommaChaRecog;
+                    csvRecord += objDqChar + strEmailBodyString + objDqChar + objCommaChar;
                 }
                 catch
                 {
-                    csvRecord += objDqChar + objDqChar + objCommaChaRecog;
+                    csvRecord += objDqChar + objDqChar + objCommaChar;
                 }
 
                 //fetching email sender email address.
@@ -1660,11 +1660,11 @@ namespace SylaTec
                     string strSenderString = mapiMessageObj.SenderEmailAddress;
                     strSenderString = strSenderString.Replace("\"", "");
                     strSenderString = strSenderString.Replace(",", ";");
-                    csvRecord += objDqChar + strSenderString + objDqChar + objCommaChaRecog;
+                    csvRecord += objDqChar + strSenderString + objDqChar + objCommaChar;
                 }
                 catch
                 {
-                    csvRecord += objDqChar + objDqChar + objCommaChaRecog;
+                    csvRecord += objDqChar + objDqChar + objCommaChar;
                 }
 
                 //fetching the email to address
@@ -1673,11 +1673,11 @@ namespace SylaTec
                     string strEmailToAddress = mapiMessageObj.DisplayTo;
                     strEmailToAddress = strEmailToAddress.Replace("\"", "");
                     strEmailToAddress = strEmailToAddress.Replace(",", ";");
-                    csvRecord += objDqChar + strEmailToAddress + objDqChar + objCommaChaRecog;
+                    csvRecord += objDqChar + strEmailToAddress + objDqChar + objCommaChar;
                 }
                 catch
                 {
-                    csvRecord += objDqChar + objDqChar + objCommaChaRecog;
+                    csvRecord += objDqChar + objDqChar + objCommaChar;
                 }
 
                 //fetching the cc address from email.
@@ -1686,11 +1686,11 @@ namespace SylaTec
                     string strEmailCcAddress = mapiMessageObj.DisplayCc;
                     strEmailCcAddress = strEmailCcAddress.Replace("\"", "");
                     strEmailCcAddress = strEmailCcAddress.Replace(",", ";");
-                    csvRecord += objDqChar + strEmailCcAddress + objDqChar + objCommaChaRecog;
+                    csvRecord += objDqChar + strEmailCcAddress + objDqChar + objCommaChar;
                 }
                 catch
                 {
-                    csvRecord += objDqChar + objDqChar + objCommaChaRecog;
+                    csvRecord += objDqChar + objDqChar + objCommaChar;
                 }
 
                 //fetching the attachments list from the email.
@@ -1741,18 +1741,18 @@ namespace SylaTec
 
                     }
 
-                    csvRecord += objDqChar + strAttachments + objDqChar + objCommaChaRecog;
+                    csvRecord += objDqChar + strAttachments + objDqChar + objCommaChar;
                 }
                 catch (Exception)
                 {
-                    csvRecord += objDqChar + objDqChar + objCommaChaRecog;
+                    csvRecord += objDqChar + objDqChar + objCommaChar;
                 }
 
                 try
                 {
                     if (strAttachments.Length > 0)
                     {
-                        csvRecord += objDqChar + strFolderPath.Replace("\"", "\"\"") + objDqChar + objCommaChaRecog;
+                        csvRecord += objDqChar + strFolderPath.Replace("\"", "\"\"") + objDqChar + objCommaChar;
                         return csvRecord;
                     }
                     else
