@@ -518,14 +518,7 @@ namespace SylaTec
         {
             if (variables.ext.Contains("eml"))
             {
-                try
-                {
-                    mailmessage.Save(filename, Aspose.Email.SaveOptions.DefaultEml);
-                }
-                catch
-                {
-                    throw;
-                }
+                mailmessage.Save(filename, Aspose.Email.SaveOptions.DefaultEml);
             }
             
             else if (variables.ext == ".msg")
